@@ -4,7 +4,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
  
-using FSimpleJSON;
+using SimpleJSON;
 
 public class VRadsTestSceneScript : MonoBehaviour {
     private static Dictionary<string, int> ct;

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// The gaze pointer; TriggerLever destroys it when the ride starts.
+public class VR_UIpointer : MonoBehaviour {
+}
