@@ -114,8 +114,8 @@ namespace UnityEngine {
 		}
 		static void Touch (GameObject g, GameObject other) {
 			Collider collider = other.GetComponent<Collider>();
-			if (collider == null || !g.activeInHierarchy) return;
-			foreach (MonoBehaviour m in g.components.OfType<MonoBehaviour>().ToArray()) if (m.enabled) m.Send("OnTriggerEnter", collider);
+			if (collider == null) return;
+			foreach (MonoBehaviour m in g.components.OfType<MonoBehaviour>().ToArray()) if (Alive(m)) m.Send("OnTriggerEnter", collider);
 		}
 
 		// A fresh start of the game: every object destroyed, PlayerPrefs emptied, time back to 0.

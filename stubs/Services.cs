@@ -62,7 +62,8 @@ namespace UnityEngine {
 
 	// This machine's values; there is no GPU, accelerometer or gyroscope.
 	public static class SystemInfo {
-		public static string deviceUniqueIdentifier { get { return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName; } }
+		static readonly string deviceId = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+		public static string deviceUniqueIdentifier { get { return deviceId; } }
 		public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
