@@ -49,6 +49,10 @@ public class VRadsTestSceneScript : MonoBehaviour {
 
     void Update () {
     }
+
+    void OnDestroy () {
+        VRadsManager.OnFullScreenBannerLoadEvent -= HandleOnFullScreenBannerLoadEvent;
+    }
 }
  
 public class VRadsFullScreenBannerScript : MonoBehaviour {
@@ -140,7 +144,7 @@ public class VRadsManager : MonoBehaviour {
     }
 
     IEnumerator LoadFullScreenBanner () {
-        if (fullScreenBannerID.Length < 3) {
+        if (fullScreenBannerID == null || fullScreenBannerID.Length < 3) {
             _FullScreenBannerLoadEvent ("NoID");
         } else {
             FullScreenBanner fullScreenBanner = new FullScreenBanner();
@@ -184,7 +188,7 @@ public class VRadsManager : MonoBehaviour {
             yield return bannerDownload;
             if (!(bannerDownload.error == null || bannerDownload.error == string.Empty)) {
                 StartCoroutine (instance.SendVRadsEvent (fullScreenBanner.sessionId, "downloaderror"));
-                Debug.Log ("VRads: error fullScreenBanner download ("+ bannerRequest.error +")");
+                Debug.Log ("VRads: error fullScreenBanner download ("+ bannerDownload.error +")");
                 _FullScreenBannerLoadEvent ("BadRequest");
                 yield break;
             }
@@ -259,8 +263,8 @@ public class VRadsManager : MonoBehaviour {
         string result = fsbs.result;
         Destroy (tempFullScreenBanner);
 
-        foreach (Transform child in tempSuperParent.transform) {
-            child.SetParent (null);
+        while (tempSuperParent.transform.childCount > 0) {
+            tempSuperParent.transform.GetChild (0).SetParent (null);
         }
 
         Destroy (tempSuperParent);

@@ -89,7 +89,10 @@ namespace UnityEngine {
 		}
 		internal static void End (Component c) {
 			c.destroyed = true;
-			if (c is MonoBehaviour m) Stop(m);
+			if (c is MonoBehaviour m) {
+				Stop(m);
+				if (m.awoken) m.Send("OnDestroy");
+			}
 		}
 		static void Stop (MonoBehaviour m) {
 			routines.RemoveAll(c => c.owner == m);

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -42,11 +41,10 @@ static class Scene {
 		HttpClient.DefaultProxy = new WebProxy(address, true);
 	}
 
-	// A fresh start of the game at that level; the ad manager's statics are the game's own, so they are reset too.
+	// A fresh start of the game at that level; the ad manager's initialized flag is the game's own static, so it is reset too.
 	public static void Load (int level) {
 		Player.Clear();
 		VRadsManager.initialized = false;
-		typeof(VRadsManager).GetField("OnFullScreenBannerLoadEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		lock (received) received.Clear();
 		Application.LoadLevel(level);
 	}

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -53,7 +54,7 @@ public class ServerTests {
 	}
 
 	[Fact]
-	public void NoAdServerIsABadRequest () {
+	public void NoAdServerOrNoBannerIdGoesOnToTheRide () {
 		Scene.Proxy("http://127.0.0.1:" + Scene.FreePort() + "/");
 		try {
 			Scene.Load(1);
@@ -61,6 +62,16 @@ public class ServerTests {
 			Assert.Equal(2, Application.loadedLevel);
 		} finally {
 			Scene.Proxy(Scene.url);
+		}
+
+		string settings = Application.streamingAssetsPath + "/Syranex/VRads/VRadsSettings.dat", saved = File.ReadAllText(settings);
+		File.WriteAllText(settings, "{}");
+		try {
+			Scene.Load(1);
+			Assert.Contains("error: NoID", Scene.Output(() => Player.Run(0.2f)));
+			Assert.Equal(2, Application.loadedLevel);
+		} finally {
+			File.WriteAllText(settings, saved);
 		}
 	}
 }
