@@ -13,9 +13,9 @@ public class SoundCabineTrigger: TriggerBase {
 
 	public override void myActivate (Cabin cab) {
 		// The controller comes from the cabin that fired the trigger, not from this object.
-		CabineSoundController tempcontrocont = cab.GetComponent<CabineSoundController>();
-		if (tempcontrocont != null) {
-			tempcontrocont.onSound(_audio);
+		CabineSoundController soundController = cab.GetComponent<CabineSoundController>();
+		if (soundController != null) {
+			soundController.onSound(_audio);
 			Debug.Log (_audio.name + " sound triggered at " + this.name);
 		} else {
 			Debug.LogError ("No CabineSoundController component found on cabin");

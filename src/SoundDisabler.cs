@@ -14,9 +14,9 @@ public class SoundDisabler : TriggerBase {
 
     public override void myActivate (Cabin cab) {
         // The controller is read from the activating cabin, not from this object.
-        CabineSoundController tempcontrocont = cab.GetComponent<CabineSoundController>();
-        if (tempcontrocont != null) {
-            tempcontrocont.disableSound(_audio);
+        CabineSoundController soundController = cab.GetComponent<CabineSoundController>();
+        if (soundController != null) {
+            soundController.disableSound(_audio);
             Debug.Log (_audio.name + " sound triggered at " + this.name);
         } else {
             Debug.LogError ("No CabineSoundController component found on cabin");
