@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using SimpleJSON;
 
 public class VRadsTestSceneScript : MonoBehaviour {
-    private static Dictionary<string, int> ct;
     void Start () {
         if (PlayerPrefs.GetString("FibT_accStatus", string.Empty).Length < 5 && PlayerPrefs.GetString("FibT_fgcStatus", string.Empty).Length < 5) {
             VRadsManager.OnFullScreenBannerLoadEvent += HandleOnFullScreenBannerLoadEvent;
