@@ -161,7 +161,7 @@ public class SyranexTrial2 : MonoBehaviour {
 		if( SyranexController.vrCamera.gameObject.activeSelf == false ) return;
 		
 		if( mainUIgo.gameObject.activeSelf == false ){
-			GUI.DrawTexture (new Rect(Screen.width / 2.0f -1, 0.01f*Screen.width, 2, Screen.height - 0.01f*(float)Screen.width - 0.09f*(float)Screen.width ), lineTex);		
+			GUI.DrawTexture (new Rect(Screen.width / 2.0f -1, 0.01f*Screen.width, 2, Screen.height - 0.01f*Screen.width - 0.09f*Screen.width ), lineTex);		
 			
 			GUIStyle style = GUI.skin.GetStyle("label");
 			style.alignment = TextAnchor.MiddleCenter;
